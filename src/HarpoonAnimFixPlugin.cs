@@ -147,7 +147,7 @@ namespace HarpoonAnimFix
             {
                 return;
             }
-            var childName = modelLocator.modelChildLocator.FindChildName((int)effectData.modelChildIndex);
+            var childName = modelLocator.modelChildLocator.FindChildName(effectData.modelChildIndex);
             // Any child other than "MuzzleLeft", including an unresolved index, falls back to the
             // right cannon layer.
             var layer = animator.GetLayerIndex(childName == "MuzzleLeft" ? LeftCannonLayer : RightCannonLayer);
